@@ -1,0 +1,10 @@
+using System;
+
+namespace Fenvaza.Velox.FenvazaModel
+{
+    public class Userdata
+    {
+        public Guid datasetId;
+        public Guid acquisitionGuid;
+    }
+}

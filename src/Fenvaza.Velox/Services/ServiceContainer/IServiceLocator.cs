@@ -1,0 +1,18 @@
+using System;
+
+namespace Fenvaza.Velox.Services.ServiceContainer
+{
+    public interface IServiceLocator : IDisposable
+    {
+        void RegisterService<T>(Func<object> serviceCreator);
+        bool IsServiceRegistered<T>();
+        T GetService<T>();
+
+        void InitializeServices();
+        event EventHandler ServicesIntitialized;
+
+        bool IsServicesInitialized { get; }
+
+        void WaitForServiceInitialized();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Runtime.InteropServices;
+
+namespace ExternalControlLib
+{
+    [TypeIdentifier("14eeb928-f074-4b32-bd20-d6e90c45bf85", "ExternalControlLib._IExternalControlEvents_AcquisitionStoppedEventHandler")]
+    public delegate void _IExternalControlEvents_AcquisitionStoppedEventHandler(
+        [In] AcquisitionType AcquisitionType
+    );
+}
