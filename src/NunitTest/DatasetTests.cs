@@ -20,9 +20,7 @@ namespace Fenvaza.Velox.FenvazaModel.DatasetModel
         public void SetupSpansAllDataSets()
         {
             var externalControlMock = MockRepository.GenerateStub<IExternalControl>();
-            var dialogManagerMock = MockRepository.GenerateStub<IDialogManager>();
             ExternalControlHolder.SetExternalControl(externalControlMock);
-            DialogMangerHolder.SetDialogManager(dialogManagerMock);
             var dataset1 = this.fenvaza.CreateDataset("");
             var dataset2 = this.fenvaza.CreateDataset("");
             var dataset3 = this.fenvaza.CreateDataset("");

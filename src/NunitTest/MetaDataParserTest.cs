@@ -9,9 +9,9 @@ namespace Fenvaza.Velox.MetaData
     [TestFixture]
     public class MetadataParseTests
     {
-        private const string ElementSimulatorMetadataFile = "TestFiles\\ElementImageSimulator.xml";
-        private const string StemSimulatorMetadataFile = "TestFiles\\StemImageSimulator.xml";
-        private const string StemSimulatorNoCustomFieldsMetadataFile = "TestFiles\\StemImageSimulatorNoCustomFields.xml";
+        private const string ElementSimulatorMetadataFile = "TestFiles/ElementImageSimulator.xml";
+        private const string StemSimulatorMetadataFile = "TestFiles/StemImageSimulator.xml";
+        private const string StemSimulatorNoCustomFieldsMetadataFile = "TestFiles/StemImageSimulatorNoCustomFields.xml";
 
         [Test]
         public void BasicRead_ElementImage_Simulator()

@@ -5,6 +5,8 @@ using Fenvaza.Interface.Dataset;
 using Fenvaza.Interface.Exceptions;
 using Fenvaza.Velox.FenvazaModel;
 using Microsoft.Win32;
+using AcquisitionReporter = Fenvaza.Interface.Dataset.AcquisitionReporter;
+using LoggerModel = Fenvaza.Velox.FenvazaModel.LoggerModel;
 using ComTypes = System.Runtime.InteropServices.ComTypes;
 
 namespace Fenvaza.Velox.External

@@ -16,8 +16,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using Velox.Common;
-using Velox.Common.ExternalControlInterfaces;
 
 namespace Fenvaza.Velox.FenvazaModel.DatasetModel
 {

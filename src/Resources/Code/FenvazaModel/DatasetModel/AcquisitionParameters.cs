@@ -2,6 +2,8 @@ using System.Collections.Generic;
 
 namespace Fenvaza.Velox.FenvazaModel.DatasetModel
 {
+    using Fenvaza = global::Fenvaza;
+
     class AcquisitionParameters : Fenvaza.Interface.Dataset.IAcquisitionParameters
     {
         public int X { get; set; }

@@ -6,6 +6,8 @@ using Fenvaza.Velox.Services.SettingsService;
 
 namespace Fenvaza.Velox.FenvazaModel.ResultsModel
 {
+    using Fenvaza = global::Fenvaza;
+
     public class Results : Fenvaza.Interface.Dataset.Results.IResults
     {
         public IEnumerable<Guid> ChannelList => channelList;
