@@ -1,10 +1,17 @@
 using Fenvaza.Velox.Common;
 using Fenvaza.Interface;
 using NUnit.Framework;
+using System;
 using Fenvaza.Interface.Dataset;
 using Fenvaza.Velox.External;
 using Fenvaza.Velox.DialogManager;
 using Rhino.Mocks;
+using Fenvaza.Interface.Dataset.AcquisitionReporter;
+using Fenvaza.Interface.Exceptions;
+using Fenvaza.Velox.VeloxSettings;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace Fenvaza.Velox.FenvazaModel.DatasetModel
 {
@@ -33,6 +40,49 @@ namespace Fenvaza.Velox.FenvazaModel.DatasetModel
             Assert.IsTrue(dataset1.CanAcquire, "dataset 1 not able to acquire even though setup was ran. It should be able to");
             Assert.IsTrue(dataset2.CanAcquire, "dataset 2 not able to acquire even though dataset 1 was setup. This should be reflected is this dataset too.");
             Assert.IsTrue(dataset3.CanAcquire, "dataset 3 not able to acquire even though dataset 1 was setup. This should be reflected is this dataset too.");
+        }
+
+        [Test]
+        public void StopAbortsTheAcquisitionOfItsDatasetOnly()
+        {
+            var dataset = CreateSetUpDataset();
+            var other = this.fenvaza.CreateDataset("");
+            var progressed = new ManualResetEvent(false);
+            dataset.AcquisitionReporter.EstimatedTimeLeftChanged += (sender, args) => progressed.Set();
+            var acquiring = Task.Run(() => dataset.Acquire(new StagePosition(1, 2, 3)));
+            Assert.IsTrue(progressed.WaitOne(10000), "no progress");
+
+            other.Stop();
+            Assert.AreEqual(AcquisitionState.Acquiring, dataset.AcquisitionReporter.AcquisitionState);
+            dataset.Stop();
+
+            var error = Assert.Throws<AggregateException>(() => acquiring.Wait()).InnerException;
+            Assert.IsInstanceOf<ExternalException>(error);
+            Assert.AreEqual("Acquisition aborted", error.Message);
+            Assert.AreEqual(AcquisitionState.Aborted, dataset.AcquisitionReporter.AcquisitionState);
+            Assert.AreEqual(TimeSpan.Zero, dataset.AcquisitionReporter.EstimatedTimeLeft);
+            StringAssert.Contains("aborted", dataset.CanAcquireHint);
+            Assert.IsTrue(dataset.CanSetup);
+            Assert.IsEmpty(dataset.Results.ChannelList);
+        }
+
+        [Test]
+        public void AcquireWithoutQuantificationModeFailsBeforeVeloxStarts()
+        {
+            var dataset = CreateSetUpDataset();
+            var modes = Settings.QuantificationMode;
+            Settings.QuantificationMode = QuantificationMode.None;
+            try
+            {
+                Assert.Throws<FenvazaException>(() => dataset.Acquire(new StagePosition(1, 2, 3)));
+            }
+            finally
+            {
+                Settings.QuantificationMode = modes;
+            }
+            Assert.IsFalse(ExternalControlHolder.Current.IsAcquiring());
+            Assert.IsTrue(dataset.CanSetup);
+            Assert.AreEqual(AcquisitionState.Ready, dataset.AcquisitionReporter.AcquisitionState);
         }
     }
 }

@@ -1,6 +1,11 @@
 using Fenvaza.Velox.Common;
 using Fenvaza.Interface;
 using NUnit.Framework;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Fenvaza.Interface.ApplicationLogger;
+using Fenvaza.Interface.Dataset.AcquisitionReporter;
 
 namespace Fenvaza.Velox.FenvazaModel
 {
@@ -37,5 +42,71 @@ namespace Fenvaza.Velox.FenvazaModel
         }
 
         #endregion
+
+        [Test]
+        public void ResetRemovesAllDatasetsAndTemplatesAreNotSupported()
+        {
+            var dataset = this.fenvaza.CreateDataset("");
+            Assert.Throws<NotSupportedException>(() => this.fenvaza.CreateDataset(dataset.Id, ""));
+            this.fenvaza.Reset();
+            Assert.IsNull(this.fenvaza.GetDataset(dataset.Id, ""));
+        }
+
+        [Test]
+        public void DisposedPluginIsRestoredFromHistory()
+        {
+            var dataset = CreateSetUpDataset();
+            var ids = dataset.Acquire(new StagePosition(10, 20, 5));
+            this.fenvaza.Dispose();
+
+            using (var restored = new Fenvaza(applicationLoggerStub))
+            {
+                var again = restored.GetDataset(dataset.Id, "");
+                Assert.IsNotNull(again);
+                Assert.AreEqual(dataset.CanAcquireHint, again.CanAcquireHint);
+                Assert.AreEqual(dataset.SetupHint, again.SetupHint);
+                Assert.AreEqual(AcquisitionState.Ready, again.AcquisitionReporter.AcquisitionState);
+                Assert.AreEqual(dataset.AcquisitionReporter.EstimatedTime, again.AcquisitionReporter.EstimatedTime);
+                CollectionAssert.AreEqual(dataset.Results.ChannelList, again.Results.ChannelList);
+                CollectionAssert.AreEqual(dataset.Results.ChannelGroupList.Select(group => group.Guid), again.Results.ChannelGroupList.Select(group => group.Guid));
+                foreach (var channel in dataset.Results.ChannelMetadaByChannelId)
+                {
+                    var restoredChannel = again.Results.ChannelMetadaByChannelId[channel.Key];
+                    Assert.AreEqual(channel.Value.Color.ToArgb(), restoredChannel.Color.ToArgb());
+                    Assert.AreEqual(channel.Value.ChannelGroupGuid, restoredChannel.ChannelGroupGuid);
+                    CollectionAssert.AreEquivalent(channel.Value.Metadata, restoredChannel.Metadata);
+                }
+                foreach (var id in ids)
+                {
+                    var result = dataset.Results.GetImageResult(id);
+                    var restoredResult = again.Results.GetImageResult(id);
+                    Assert.AreEqual(result.ImagePath, restoredResult.ImagePath);
+                    Assert.AreEqual(result.AcquisitionParameters.X, restoredResult.AcquisitionParameters.X);
+                    CollectionAssert.AreEquivalent(result.Metadata, restoredResult.Metadata);
+                    CollectionAssert.AreEqual(result.ExtraFiles.Select(file => file.File), restoredResult.ExtraFiles.Select(file => file.File));
+                }
+            }
+        }
+
+        [Test]
+        public void LogReachesEveryHostLogger()
+        {
+            var logger = new RecordingLogger();
+            using (var second = new Fenvaza(logger))
+            {
+                var dataset = second.CreateDataset("");
+                this.fenvaza.CreateDataset("");
+                Assert.Contains($"Fenvaza.Velox: Creating new dataset with id={dataset.Id}", logger.Messages);
+                Assert.AreEqual(2, logger.Messages.Count(message => message.Contains("Creating new dataset")));
+            }
+        }
+
+        private class RecordingLogger : IApplicationLogger
+        {
+            public List<string> Messages { get; } = new List<string>();
+            public void LogInfo(string message, string originator) => Messages.Add($"{originator}: {message}");
+            public void LogWarn(string message, Exception exception, string originator) => Messages.Add($"{originator}: {message}");
+            public void LogError(string message, Exception exception, string originator) => Messages.Add($"{originator}: {message}");
+        }
     }
 }

@@ -40,6 +40,7 @@ namespace Fenvaza.Velox.HistoryTracking
             this.CanSetup = dataSet.CanSetup;
             this.SetupHint = dataSet.SetupHint;
             this.CanAcquire = dataSet.CanAcquire;
+            this.CanAcquireHint = dataSet.CanAcquireHint;
             this.Results = new SavableResults(dataSet.Results);
             this.Reporter = new SavableAcquisitionReporter(dataSet.AcquisitionReporter);
         }
