@@ -31,7 +31,6 @@ namespace Fenvaza.Interface
         {
             StartFresh();
             applicationLoggerStub = MockRepository.GenerateStub<IApplicationLogger>();
-            fenvaza = null;
             var created = new ManualResetEvent(false);
             uiThread = new Thread(() =>
             {
