@@ -59,6 +59,18 @@ namespace Fenvaza.Velox.MetaData
         }
 
         [Test]
+        [SetCulture("de-DE")]
+        public void BasicRead_CommaDecimalCulture_ParsesInvariantNumbers()
+        {
+            string metadataFilepath = Path.Combine(TestContext.CurrentContext.TestDirectory, ElementSimulatorMetadataFile);
+            VeloxMetadata data = VeloxMetaDataReader.CreateMetadataObject(metadataFilepath);
+
+            Assert.AreEqual(4.8828125E-09, data.PixelSizeX);
+            Assert.AreEqual(4.8828125E-09, data.PixelSizeY);
+            Assert.AreEqual(0.00001, data.Dwell);
+        }
+
+        [Test]
         public void BasicRead_MissingFile_GracefulParse()
         {
             VeloxMetadata data = VeloxMetaDataReader.CreateMetadataObject("nothing");

@@ -2,6 +2,7 @@ using Fenvaza.Velox.FenvazaModel.LoggerModel;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -99,11 +100,11 @@ namespace Fenvaza.Velox.MetaData
             metaData.ImageHeight = int.TryParse(GetData(md, "ScanSettings.ScanSize.Height", "Image Height"), out int imageHeight) ? imageHeight : 0;
 
             // parse pixel sizes
-            metaData.PixelSizeX = double.TryParse(GetData(md, "BinaryResult.PixelSize.X", "Pixel Size X"), out double pixelSizeX) ? pixelSizeX : 0D;
-            metaData.PixelSizeY = double.TryParse(GetData(md, "BinaryResult.PixelSize.Y", "Pixel Size Y"), out double pixelSizeY) ? pixelSizeY : 0D;
+            metaData.PixelSizeX = double.TryParse(GetData(md, "BinaryResult.PixelSize.X", "Pixel Size X"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double pixelSizeX) ? pixelSizeX : 0D;
+            metaData.PixelSizeY = double.TryParse(GetData(md, "BinaryResult.PixelSize.Y", "Pixel Size Y"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double pixelSizeY) ? pixelSizeY : 0D;
 
             // parse dwell time
-            metaData.Dwell = double.TryParse(GetData(md, "ScanSettings.DwellTime", "Dwell"), out double dwell) ? dwell : 0D;
+            metaData.Dwell = double.TryParse(GetData(md, "ScanSettings.DwellTime", "Dwell"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double dwell) ? dwell : 0D;
 
             // parse number of frames
             metaData.Frames = int.TryParse(GetData(md, "BinaryResult.FilterFrameCount", "Frames"), out int frames) ? frames : 0;
