@@ -1,9 +1,9 @@
 namespace Fenvaza.Velox.DialogManager
 {
     /// <summary>
-    /// Class <see cref="DialogMangerHolder"/> provides static access to an instance of <see cref="IDialogManager"/>
+    /// Class <see cref="DialogManagerHolder"/> provides static access to an instance of <see cref="IDialogManager"/>
     /// </summary>
-    public static class DialogMangerHolder
+    public static class DialogManagerHolder
     {
         /// <summary>
         /// Field that holds the <see cref="IDialogManager"/>
