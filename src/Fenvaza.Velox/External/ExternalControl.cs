@@ -25,7 +25,7 @@ namespace Fenvaza.Velox.External
 
         private ExternalControlLib.AcquisitionType m_acquisitionType = ExternalControlLib.AcquisitionType.AcquisitionType_Stem_Eds_Raster;
 
-        public bool Start(string experimentPath, string experimentName, QuantificationMode quantifcationModes, double x, double y, double z, object userdata)
+        public bool Start(string experimentPath, string experimentName, QuantificationMode quantificationModes, double x, double y, double z, object userdata)
         {
             if (m_externalAccessControl == null || !m_connected)
             {
@@ -42,7 +42,7 @@ namespace Fenvaza.Velox.External
 
                 var m_IAcquisitionSettingsCollection = new AcquisitionSettingsCollection();
                 var pIEdsAcquisitionSettings = new EdsAcquisitionSettings();
-                pIEdsAcquisitionSettings.QuantificationModes = (uint)quantifcationModes;
+                pIEdsAcquisitionSettings.QuantificationModes = (uint)quantificationModes;
 
                 var pIEdsAcquisitionSettingsIace = (ExternalControlLib.IEdsAcquisitionSettings)pIEdsAcquisitionSettings;
 
@@ -148,7 +148,7 @@ namespace Fenvaza.Velox.External
             }
         }
 
-        public double GetAcquistionTime()
+        public double GetAcquisitionTime()
         {
             if (m_externalAccessControl == null || !m_connected)
             {

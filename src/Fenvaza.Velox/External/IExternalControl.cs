@@ -12,7 +12,7 @@ namespace Fenvaza.Velox.External
 
         bool IsConnected();
 
-        bool Start(string experimentPath, string experimentName, QuantificationMode quantifcationModes, double x, double y, double z, object userdata);
+        bool Start(string experimentPath, string experimentName, QuantificationMode quantificationModes, double x, double y, double z, object userdata);
 
         void Stop();
 
@@ -20,7 +20,7 @@ namespace Fenvaza.Velox.External
 
         void FinalizeExperiment();
 
-        double GetAcquistionTime();
+        double GetAcquisitionTime();
 
         AcquisitionState GetAcquisitionState();
 

@@ -280,7 +280,7 @@ namespace Fenvaza.Velox.FenvazaModel.DatasetModel
                         resH: (int)resolution[1]);
                 }
 
-                var acquisitionTime = ExternalControlHolder.Current.GetAcquistionTime();
+                var acquisitionTime = ExternalControlHolder.Current.GetAcquisitionTime();
                 if (acquisitionTime != 0)
                 {
                     // Set estimated time

@@ -9,7 +9,7 @@ namespace Fenvaza.Velox.Services.ServiceContainer
         T GetService<T>();
 
         void InitializeServices();
-        event EventHandler ServicesIntitialized;
+        event EventHandler ServicesInitialized;
 
         bool IsServicesInitialized { get; }
 

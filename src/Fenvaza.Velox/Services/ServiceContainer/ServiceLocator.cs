@@ -107,16 +107,16 @@ namespace Fenvaza.Velox.Services.ServiceContainer
                 }
             }
 
-            this.OnServicesIntitialized();
+            this.OnServicesInitialized();
             this.serviceInitializationMutex.ReleaseMutex();
         }
 
-        public event EventHandler ServicesIntitialized;
+        public event EventHandler ServicesInitialized;
 
-        private void OnServicesIntitialized()
+        private void OnServicesInitialized()
         {
             this.IsServicesInitialized = true;
-            this.ServicesIntitialized?.Invoke(null, EventArgs.Empty);
+            this.ServicesInitialized?.Invoke(null, EventArgs.Empty);
         }
 
         public void WaitForServiceInitialized()
