@@ -40,22 +40,20 @@ namespace Fenvaza.Velox.External
                 m_startTime = DateTime.Now;
                 acquisitionState = AcquisitionReporter.AcquisitionState.Going;
 
-                var m_IAcquisitionSettingsCollection = new AcquisitionSettingsCollection();
-                var pIEdsAcquisitionSettings = new EdsAcquisitionSettings();
-                pIEdsAcquisitionSettings.QuantificationModes = (uint)quantificationModes;
+                var acquisitionSettingsCollection = new AcquisitionSettingsCollection();
+                var edsAcquisitionSettings = new EdsAcquisitionSettings();
+                edsAcquisitionSettings.QuantificationModes = (uint)quantificationModes;
 
-                var pIEdsAcquisitionSettingsIace = (ExternalControlLib.IEdsAcquisitionSettings)pIEdsAcquisitionSettings;
+                acquisitionSettingsCollection.Add(edsAcquisitionSettings);
 
-                m_IAcquisitionSettingsCollection.Add(pIEdsAcquisitionSettingsIace);
-
-                var m_ICustomFields = new CustomFields();
-                m_ICustomFields.Set("Stage.MapsX", x);
-                m_ICustomFields.Set("Stage.MapsY", y);
-                m_ICustomFields.Set("Stage.MapsZ", z);
+                var customFields = new CustomFields();
+                customFields.Set("Stage.MapsX", x);
+                customFields.Set("Stage.MapsY", y);
+                customFields.Set("Stage.MapsZ", z);
 
                 var exptype = "tiff16";
 
-                m_externalAccessControl.StartAcquisitionEx(m_acquisitionType, m_IAcquisitionSettingsCollection, m_ICustomFields, experimentPath, experimentName, exptype);
+                m_externalAccessControl.StartAcquisitionEx(m_acquisitionType, acquisitionSettingsCollection, customFields, experimentPath, experimentName, exptype);
             }
             catch (Exception ee)
             {
@@ -211,23 +209,23 @@ namespace Fenvaza.Velox.External
 
         private string GetVeloxPath(string key)
         {
-            var m_microsoftKey = Registry.LocalMachine.OpenSubKey(key);
-            if (m_microsoftKey == null)
+            var uninstallKey = Registry.LocalMachine.OpenSubKey(key);
+            if (uninstallKey == null)
                 return "";
-            var m_subkeys = m_microsoftKey.GetSubKeyNames();
-            string m_displayName;
-            string quantaInstallPath = "";
-            foreach (var subkey in m_subkeys)
+            var subkeyNames = uninstallKey.GetSubKeyNames();
+            string displayName;
+            string veloxInstallPath = "";
+            foreach (var subkeyName in subkeyNames)
             {
-                var m_subkey = m_microsoftKey.OpenSubKey(subkey);
-                m_displayName = m_subkey?.GetValue("DisplayName")?.ToString();
-                if (m_displayName != null && m_displayName.StartsWith("Thermo Scientific Velox"))
+                var subkey = uninstallKey.OpenSubKey(subkeyName);
+                displayName = subkey?.GetValue("DisplayName")?.ToString();
+                if (displayName != null && displayName.StartsWith("Thermo Scientific Velox"))
                 {   // Found
-                    quantaInstallPath = m_subkey.GetValue("InstallLocation")?.ToString();
+                    veloxInstallPath = subkey.GetValue("InstallLocation")?.ToString();
                     break;
                 }
             }
-            return quantaInstallPath ?? "";
+            return veloxInstallPath ?? "";
         }
 
         public uint[] GetResolution()
@@ -239,16 +237,16 @@ namespace Fenvaza.Velox.External
 
             uint[] resolution = null;
 
-            var quantaInstallPath = GetVeloxPath("SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
+            var veloxInstallPath = GetVeloxPath("SOFTWARE\\WOW6432Node\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
 
-            if (quantaInstallPath == "")
-                quantaInstallPath = GetVeloxPath("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
+            if (veloxInstallPath == "")
+                veloxInstallPath = GetVeloxPath("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
 
-            if (quantaInstallPath == "")
+            if (veloxInstallPath == "")
                 return resolution;
 
             // Get hidden members
-            ComTypes.ITypeLib typelib = NativeMethods.LoadTypeLib(quantaInstallPath + "\\ExternalControl.tlb");
+            ComTypes.ITypeLib typelib = NativeMethods.LoadTypeLib(veloxInstallPath + "\\ExternalControl.tlb");
 
            
             var count = typelib.GetTypeInfoCount();
@@ -268,9 +266,8 @@ namespace Fenvaza.Velox.External
                         break; // no TypeAttr could be retrieved
 
                     var ta = (ComTypes.TYPEATTR)Marshal.PtrToStructure(pTypeAttr, typeof(ComTypes.TYPEATTR));
-                    var cFuncs = (Int16)ta.cFuncs;
                     var names = new string[1];
-                    for (int f = 1; f <= cFuncs - 7; f++)
+                    for (int f = 1; f <= ta.cFuncs - 7; f++)
                     {
                         pTypeInfo.GetNames(f, names, 1, out var pcNames);
                         if (pcNames > 0 && names[0] == "AcquisitionImageSize")
@@ -324,12 +321,12 @@ namespace Fenvaza.Velox.External
         private DateTime m_startTime = DateTime.MinValue;
         private AcquisitionReporter.AcquisitionState acquisitionState = AcquisitionReporter.AcquisitionState.Standby;
 
-        private void ExternalControl_OnTerminated(AcquisitionType acquisitionType, string Reason)
+        private void ExternalControl_OnTerminated(AcquisitionType acquisitionType, string reason)
         {
             if (m_userdata == null)
                 return;
 
-            LoggerModel.Log.Info("Terminated because of error: " + Reason);
+            LoggerModel.Log.Info("Terminated because of error: " + reason);
 
             acquisitionState = AcquisitionReporter.AcquisitionState.Standby;
 
@@ -338,7 +335,7 @@ namespace Fenvaza.Velox.External
             {
                 Userdata = m_userdata,
                 AcquisitionType = acquisitionType,
-                Reason = Reason
+                Reason = reason
             };
 
             m_userdata = null;
