@@ -121,7 +121,7 @@ namespace Fenvaza.Velox.Controls
                 Settings.QuantificationMode &= ~QuantificationMode.AtomicPercent;
             }
 
-            if (Settings.QuantificationMode == (QuantificationMode)0)
+            if (Settings.QuantificationMode == QuantificationMode.None)
             {
                 MessageBox.Show("You must select at least one quantification mode.");
                 Settings.QuantificationMode = originalMode;

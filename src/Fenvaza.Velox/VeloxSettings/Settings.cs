@@ -8,7 +8,7 @@ namespace Fenvaza.Velox.VeloxSettings
     public static class Settings
     {
         private static string dataDirKey = "DataDirectory";
-        private static string quantificationModes = "QuantificationModes";
+        private static string quantificationModesKey = "QuantificationModes";
 
         public static string HistoryDataFile
         {
@@ -26,7 +26,7 @@ namespace Fenvaza.Velox.VeloxSettings
         {
             string assemblyLocation = Assembly.GetExecutingAssembly().Location;
             Configuration config = ConfigurationManager.OpenExeConfiguration(assemblyLocation);
-            config.AppSettings.Settings[quantificationModes].Value = QuantificationMode.ToString();
+            config.AppSettings.Settings[quantificationModesKey].Value = QuantificationMode.ToString();
             config.Save();
         }
 
@@ -51,7 +51,7 @@ namespace Fenvaza.Velox.VeloxSettings
             string assemblyLocation = Assembly.GetExecutingAssembly().Location;
             Configuration config = ConfigurationManager.OpenExeConfiguration(assemblyLocation);
             KeyValueConfigurationCollection appSettings = config.AppSettings.Settings;
-            string modesString = appSettings[quantificationModes].Value;
+            string modesString = appSettings[quantificationModesKey].Value;
             bool wasParsed = System.Enum.TryParse(modesString, out QuantificationMode modes);
             return wasParsed ? modes : QuantificationMode.Deconvoluted;
         }

@@ -63,8 +63,7 @@ namespace Fenvaza.Velox.Services.ServiceContainer
                 object svc;
                 lock (this.registeredServices[key])
                 {
-                    object createdService = this.registeredServices[key]();
-                    svc = createdService;
+                    svc = this.registeredServices[key]();
                 }
 
                 lock (this.services)
@@ -95,8 +94,7 @@ namespace Fenvaza.Velox.Services.ServiceContainer
                         object svcInit;
                         lock (service.Value)
                         {
-                            object createdService = service.Value();
-                            svcInit = createdService;
+                            svcInit = service.Value();
                         }
 
                         lock (this.services)
