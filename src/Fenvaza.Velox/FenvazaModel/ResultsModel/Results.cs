@@ -1,54 +1,59 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Fenvaza.Interface.Dataset;
+using Fenvaza.Interface.Dataset.Results;
+using Fenvaza.Utils;
+using Fenvaza.Velox.FenvazaModel.DatasetModel;
+using Fenvaza.Velox.FenvazaModel.ImageResultModel;
+using Fenvaza.Velox.FenvazaModel.LoggerModel;
+using Fenvaza.Velox.HistoryTracking;
 using Fenvaza.Velox.Services;
 using Fenvaza.Velox.Services.SettingsService;
 
 namespace Fenvaza.Velox.FenvazaModel.ResultsModel
 {
-    using Fenvaza = global::Fenvaza;
-
-    public class Results : Fenvaza.Interface.Dataset.Results.IResults
+    public class Results : IResults
     {
         public IEnumerable<Guid> ChannelList => channelList;
 
         List<Guid> channelList = new List<Guid>();
-        List<Fenvaza.Interface.Dataset.Results.IImageResult> latestImageResults = new List<Fenvaza.Interface.Dataset.Results.IImageResult>();
+        List<IImageResult> latestImageResults = new List<IImageResult>();
 
-        public Dictionary<Guid, IEnumerable<Fenvaza.Interface.Dataset.Results.IImageResult>> ImageResultsByChannelId { get; } = new Dictionary<Guid, IEnumerable<Fenvaza.Interface.Dataset.Results.IImageResult>>();
-        public Dictionary<Guid, Fenvaza.Interface.Dataset.IChannelMetadata> ChannelMetadaByChannelId { get; } = new Dictionary<Guid, Fenvaza.Interface.Dataset.IChannelMetadata>();
-        public List<Fenvaza.Interface.Dataset.Results.IResultFile> ExtraFiles { get; } = new List<Fenvaza.Interface.Dataset.Results.IResultFile>();
+        public Dictionary<Guid, IEnumerable<IImageResult>> ImageResultsByChannelId { get; } = new Dictionary<Guid, IEnumerable<IImageResult>>();
+        public Dictionary<Guid, IChannelMetadata> ChannelMetadaByChannelId { get; } = new Dictionary<Guid, IChannelMetadata>();
+        public List<IResultFile> ExtraFiles { get; } = new List<IResultFile>();
 
         public event EventHandler ChannelListChanged;
 
-        public Fenvaza.Interface.Dataset.Results.IImageResult GetImageResult(Guid imageResultId)
+        public IImageResult GetImageResult(Guid imageResultId)
         {
-            foreach (IEnumerable<Fenvaza.Interface.Dataset.Results.IImageResult> imageResultLists in ImageResultsByChannelId.Values)
+            foreach (IEnumerable<IImageResult> imageResultLists in ImageResultsByChannelId.Values)
             {
-                Fenvaza.Interface.Dataset.Results.IImageResult found = imageResultLists.FirstOrDefault(imgResult => imgResult.Id == imageResultId);
+                IImageResult found = imageResultLists.FirstOrDefault(imgResult => imgResult.Id == imageResultId);
                 if (found != null)
                     return found;
             }
             return null;
         }
 
-        public event EventHandler<Interface.Dataset.Results.IImageResult> ImageResultAvailable;
+        public event EventHandler<IImageResult> ImageResultAvailable;
 
-        List<FenvazaModel.DatasetModel.VeloxChannelGroup> channelGroupList = new List<DatasetModel.VeloxChannelGroup>();
+        List<VeloxChannelGroup> channelGroupList = new List<VeloxChannelGroup>();
 
-        public IEnumerable<Interface.Dataset.Results.IChannelGroup> ChannelGroupList => channelGroupList;
+        public IEnumerable<IChannelGroup> ChannelGroupList => channelGroupList;
 
 
         public Results()
         {
             // add defaults
-            channelGroupList.Add(new DatasetModel.VeloxChannelGroup("int", "Int"));
-            channelGroupList.Add(new DatasetModel.VeloxChannelGroup("net", "Net"));
-            channelGroupList.Add(new DatasetModel.VeloxChannelGroup("wt%", "Wt"));
-            channelGroupList.Add(new DatasetModel.VeloxChannelGroup("at%", "At"));
+            channelGroupList.Add(new VeloxChannelGroup("int", "Int"));
+            channelGroupList.Add(new VeloxChannelGroup("net", "Net"));
+            channelGroupList.Add(new VeloxChannelGroup("wt%", "Wt"));
+            channelGroupList.Add(new VeloxChannelGroup("at%", "At"));
         }
 
-        public Results(HistoryTracking.SavableResults savedResults)
+        public Results(SavableResults savedResults)
         {
             channelList = savedResults.ChannelList.ToList();
             channelGroupList = CreateChannelGroupList(savedResults.ChannelGroupList);
@@ -56,12 +61,12 @@ namespace Fenvaza.Velox.FenvazaModel.ResultsModel
             ChannelMetadaByChannelId = savedResults.GetChannelMetaDataDictionary();
         }
 
-        List<FenvazaModel.DatasetModel.VeloxChannelGroup> CreateChannelGroupList(IEnumerable<Interface.Dataset.Results.IChannelGroup> channelGroupList)
+        List<VeloxChannelGroup> CreateChannelGroupList(IEnumerable<IChannelGroup> channelGroupList)
         {
-            List<FenvazaModel.DatasetModel.VeloxChannelGroup> returnList = new List<DatasetModel.VeloxChannelGroup>();
-            foreach (Interface.Dataset.Results.IChannelGroup group in channelGroupList)
+            List<VeloxChannelGroup> returnList = new List<VeloxChannelGroup>();
+            foreach (IChannelGroup group in channelGroupList)
             {
-                returnList.Add(new DatasetModel.VeloxChannelGroup(group as HistoryTracking.SavableVeloxChannelGroup));
+                returnList.Add(new VeloxChannelGroup(group as SavableVeloxChannelGroup));
             }
             return returnList;
         }
@@ -98,7 +103,7 @@ namespace Fenvaza.Velox.FenvazaModel.ResultsModel
             return Guid.Empty;
         }
 
-        public void AddChannel(Guid channelId, Interface.Dataset.IChannelMetadata metadata)
+        public void AddChannel(Guid channelId, IChannelMetadata metadata)
         {
             if (channelList.Contains(channelId))
                 return;
@@ -106,33 +111,33 @@ namespace Fenvaza.Velox.FenvazaModel.ResultsModel
             channelList.Add(channelId);
             ChannelMetadaByChannelId.Add(channelId, metadata);
 
-            FenvazaModel.LoggerModel.Log.Info($"Channel '{metadata.Name}' added to results");
+            Log.Info($"Channel '{metadata.Name}' added to results");
 
             ChannelListChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        public void AddImageResults(Guid channelId, ImageResultModel.ImageResult results)
+        public void AddImageResults(Guid channelId, ImageResult results)
         {
             if (ImageResultsByChannelId.ContainsKey(channelId))
             {
-                List<Interface.Dataset.Results.IImageResult> imageResultsList = ImageResultsByChannelId[channelId].ToList();
+                List<IImageResult> imageResultsList = ImageResultsByChannelId[channelId].ToList();
                 imageResultsList.Add(results);
                 ImageResultsByChannelId[channelId] = imageResultsList;
             }
             else
             {
-                ImageResultsByChannelId[channelId] = new List<Interface.Dataset.Results.IImageResult>() { results };
+                ImageResultsByChannelId[channelId] = new List<IImageResult>() { results };
             }
 
             ConvertTo16bit1Channel(results);
 
             latestImageResults.Add(results);
-            FenvazaModel.LoggerModel.Log.Info($"Image results added for channel {channelId}");
+            Log.Info($"Image results added for channel {channelId}");
 
             ImageResultAvailable?.Invoke(this, results);
         }
 
-        private void ConvertTo16bit1Channel(ImageResultModel.ImageResult result)
+        private void ConvertTo16bit1Channel(ImageResult result)
         {
             // Convert to 16 bit 1 channel.
             string outputPath;
@@ -140,7 +145,7 @@ namespace Fenvaza.Velox.FenvazaModel.ResultsModel
             {
                 double scalingFactor = DetermineScalingFactor(result);
 
-                Velox.FenvazaModel.LoggerModel.Log.Info($"Converting image {result.ImagePath} to 16CU1 and scaling bit depth by {scalingFactor}");
+                Log.Info($"Converting image {result.ImagePath} to 16CU1 and scaling bit depth by {scalingFactor}");
                 image.ConvertTo(image, OpenCvSharp.MatType.CV_16UC1, scalingFactor);
 
                 string directory = System.IO.Path.GetDirectoryName(result.ImagePath);
@@ -148,18 +153,18 @@ namespace Fenvaza.Velox.FenvazaModel.ResultsModel
                 string filenameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(result.ImagePath);
                 outputPath = System.IO.Path.Combine(directory, filenameWithoutExtension + " normalized" + ext);
 
-                image.SaveImage(outputPath, new OpenCvSharp.ImageEncodingParam[] { new OpenCvSharp.ImageEncodingParam(OpenCvSharp.ImwriteFlags.TiffCompression, (int)Fenvaza.Utils.TiffCompressionConfig.AnalyticTiffCompressOption) });
+                image.SaveImage(outputPath, new OpenCvSharp.ImageEncodingParam[] { new OpenCvSharp.ImageEncodingParam(OpenCvSharp.ImwriteFlags.TiffCompression, (int)TiffCompressionConfig.AnalyticTiffCompressOption) });
             }
 
             try
             {
-                bool success = Fenvaza.Utils.FenvazaUtilities.CopyVeloxTiffTags(result.ImagePath, outputPath);
+                bool success = FenvazaUtilities.CopyVeloxTiffTags(result.ImagePath, outputPath);
                 var successString = success ? "successfully" : "failed";
-                FenvazaModel.LoggerModel.Log.Info($"Copy Velox TiffTags {successString}.");
+                Log.Info($"Copy Velox TiffTags {successString}.");
             }
             catch (Exception ex)
             {
-                FenvazaModel.LoggerModel.Log.Warn($"Parsing Tiff Tags failed. This is optional, Acquisition continues without the tags", ex);
+                Log.Warn($"Parsing Tiff Tags failed. This is optional, Acquisition continues without the tags", ex);
             }
 
             result.ImagePath = outputPath;
@@ -172,7 +177,7 @@ namespace Fenvaza.Velox.FenvazaModel.ResultsModel
                 return FenvazaServices.GetService<ISettingsService>();
             }
         }
-        private double DetermineScalingFactor(FenvazaModel.ImageResultModel.ImageResult result)
+        private double DetermineScalingFactor(ImageResult result)
         {
             double scalingFactor = 1;
             if (result.Metadata.ContainsKey("QuantificationMode"))
@@ -203,7 +208,7 @@ namespace Fenvaza.Velox.FenvazaModel.ResultsModel
                         scalingFactor = 1.0;
                         break;
                 }
-                Velox.FenvazaModel.LoggerModel.Log.Info($"Image QuantificationMode is {(string)result.Metadata["QuantificationMode"]}. Settings scaling factor to {scalingFactor}");
+                Log.Info($"Image QuantificationMode is {quantificationMode}. Settings scaling factor to {scalingFactor}");
             }
 
             return scalingFactor;
@@ -220,13 +225,13 @@ namespace Fenvaza.Velox.FenvazaModel.ResultsModel
             return resultKeys;
         }
 
-        internal bool TryGetChannelGroup(string veloxQuantificationModeString, out FenvazaModel.DatasetModel.VeloxChannelGroup group)
+        internal bool TryGetChannelGroup(string veloxQuantificationModeString, out VeloxChannelGroup group)
         {
             group = channelGroupList.FirstOrDefault(o => o.VeloxQuantificationModeString == veloxQuantificationModeString);
             return group != null;
         }
 
-        internal void AddChannelGroup(FenvazaModel.DatasetModel.VeloxChannelGroup veloxChannelGroup)
+        internal void AddChannelGroup(VeloxChannelGroup veloxChannelGroup)
         {
             channelGroupList.Add(veloxChannelGroup);
         }
