@@ -53,6 +53,8 @@ namespace Fenvaza.Velox.FenvazaModel.DatasetModel
             Assert.IsTrue(progressed.WaitOne(10000), "no progress");
 
             other.Stop();
+            other.Setup();
+            Assert.AreEqual(SetupState.NotSetup, other.State);
             Assert.AreEqual(AcquisitionState.Acquiring, dataset.AcquisitionReporter.AcquisitionState);
             dataset.Stop();
 

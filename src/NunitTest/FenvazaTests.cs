@@ -4,8 +4,14 @@ using NUnit.Framework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Castle.DynamicProxy;
 using Fenvaza.Interface.ApplicationLogger;
 using Fenvaza.Interface.Dataset.AcquisitionReporter;
+using Fenvaza.Velox.External;
+using Rhino.Mocks;
 
 namespace Fenvaza.Velox.FenvazaModel
 {
@@ -85,6 +91,48 @@ namespace Fenvaza.Velox.FenvazaModel
                     CollectionAssert.AreEquivalent(result.Metadata, restoredResult.Metadata);
                     CollectionAssert.AreEqual(result.ExtraFiles.Select(file => file.File), restoredResult.ExtraFiles.Select(file => file.File));
                 }
+            }
+        }
+
+        [Test]
+        public void DisposedPluginStopsPollingAndLeavesVeloxToTheNextOne()
+        {
+            var dataset = CreateSetUpDataset();
+            this.fenvaza.Dispose();
+            Thread.Sleep(2500);
+            Assert.IsFalse(ExternalControlHolder.Current.IsConnected(), "the disposed plug-in reconnected");
+
+            ExternalControlHolder.Current.Connect();
+            using (var restored = new Fenvaza(applicationLoggerStub))
+            {
+                var acquiring = Task.Run(() => restored.GetDataset(dataset.Id, "").Acquire(new StagePosition(1, 2, 3)));
+                Assert.IsTrue(acquiring.Wait(20000), "the disposed plug-in took Velox's events");
+                Assert.IsNotEmpty(acquiring.Result);
+            }
+        }
+
+        [Test]
+        public void DisposeSavesHistoryWhenVeloxIsGone()
+        {
+            var dataset = this.fenvaza.CreateDataset("");
+            ExternalControlHolder.SetExternalControl(new ProxyGenerator().CreateInterfaceProxyWithTarget(MockRepository.GenerateStub<IExternalControl>(), new DisconnectFails()));
+            this.fenvaza.Dispose();
+
+            using (var restored = new Fenvaza(applicationLoggerStub))
+            {
+                Assert.IsNotNull(restored.GetDataset(dataset.Id, ""));
+            }
+        }
+
+        private class DisconnectFails : IInterceptor
+        {
+            public void Intercept(IInvocation invocation)
+            {
+                if (invocation.Method.Name == nameof(IExternalControl.Disconnect))
+                {
+                    throw new COMException("The RPC server is unavailable.");
+                }
+                invocation.Proceed();
             }
         }
 

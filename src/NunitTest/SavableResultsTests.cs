@@ -15,8 +15,9 @@ namespace Fenvaza.Velox.HistoryTracking
         public void SerializeDeserialize()
         {
             var results = new Results();
-            var channel = new Fenvaza.Velox.FenvazaModel.DatasetModel.ChannelMetadata() { ChannelGroupGuid = Guid.NewGuid(), Color = System.Drawing.Color.Blue, IsAdditive = true, Name = "TestChannel", Metadata = new System.Collections.Generic.Dictionary<string, object>() };
-            results.AddChannel(Guid.NewGuid(), channel);
+            var channelId = Guid.NewGuid();
+            var channel = new Fenvaza.Velox.FenvazaModel.DatasetModel.ChannelMetadata() { ChannelGroupGuid = Guid.NewGuid(), Color = System.Drawing.Color.Blue, IsAdditive = true, Name = "TestChannel", Metadata = new System.Collections.Generic.Dictionary<string, object> { { "Element", "Au" } } };
+            results.AddChannel(channelId, channel);
             var savable = new SavableResults(results);
             var stream = Serialize(savable);
             stream.Seek(0, SeekOrigin.Begin);
@@ -24,6 +25,8 @@ namespace Fenvaza.Velox.HistoryTracking
             var after = new Results(deserialized);
             Assert.AreEqual(results.ChannelGroupList, after.ChannelGroupList);
             Assert.AreEqual(results.ChannelList, after.ChannelList);
+            Assert.AreEqual(channel, after.ChannelMetadaByChannelId[channelId]);
+            Assert.AreEqual(channel.GetHashCode(), after.ChannelMetadaByChannelId[channelId].GetHashCode());
         }
 
         private T Deserialize<T>(MemoryStream stream) where T : class

@@ -68,8 +68,12 @@ namespace Fenvaza.Velox.FenvazaModel
         {
             try
             {
-                ExternalControlHolder.Current?.Disconnect();
+                healthCheck.Stop();
+                ExternalControlHolder.Current.Terminated -= ExternalControlOnTerminated;
+                ExternalControlHolder.Current.Finished -= ExternalControlOnFinished;
+                ExternalControlHolder.Current.Update -= ExternalControlOnUpdate;
                 SaveState();
+                ExternalControlHolder.Current?.Disconnect();
                 GC.SuppressFinalize(this);
             }
             catch (Exception e)
@@ -118,21 +122,21 @@ namespace Fenvaza.Velox.FenvazaModel
         {
             Userdata userData = (Userdata) args.Userdata;
             Dataset dataset = (Dataset) GetDataset(userData.datasetId, "");
-            dataset.AcquisitionTerminated(args.Reason);
+            dataset?.AcquisitionTerminated(args.Reason);
         }
 
         private void ExternalControlOnFinished(object sender, FinishedEventArgs args)
         {
             Userdata userData = (Userdata) args.Userdata;
             Dataset dataset = (Dataset) GetDataset(userData.datasetId, "");
-            dataset.AcquisitionFinished();
+            dataset?.AcquisitionFinished();
         }
 
         private void ExternalControlOnUpdate(object sender, UpdateEventArgs args)
         {
             Userdata userData = (Userdata) args.Userdata;
             Dataset dataset = (Dataset) GetDataset(userData.datasetId, "");
-            dataset.AcquisitionUpdate(args.ProgressFraction);
+            dataset?.AcquisitionUpdate(args.ProgressFraction);
         }
 
         public void Reset()

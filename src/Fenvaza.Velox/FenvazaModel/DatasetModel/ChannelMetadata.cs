@@ -32,13 +32,15 @@ namespace Fenvaza.Velox.FenvazaModel.DatasetModel
             if (obj is ChannelMetadata other)
             {
                 return other.Name == Name && other.Color == Color 
-                    && other.IsAdditive == IsAdditive && other.Metadata == Metadata && other.ChannelGroupGuid == ChannelGroupGuid;
+                    && other.IsAdditive == IsAdditive && other.ChannelGroupGuid == ChannelGroupGuid
+                    && (other.Metadata == Metadata || other.Metadata != null && Metadata != null
+                        && other.Metadata.Count == Metadata.Count && !other.Metadata.Except(Metadata).Any());
             }
             return base.Equals(obj);
         }
         public override int GetHashCode()
         {
-            return Tuple.Create(Name, Color, IsAdditive, Metadata, ChannelGroupGuid).GetHashCode();
+            return Tuple.Create(Name, Color, IsAdditive, Metadata?.Count, ChannelGroupGuid).GetHashCode();
         }
     }
 }

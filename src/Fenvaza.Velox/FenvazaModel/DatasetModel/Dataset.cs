@@ -292,7 +292,10 @@ namespace Fenvaza.Velox.FenvazaModel.DatasetModel
                     Log.Info("Unable to retrieve acquisition time");
             }
             else
+            {
                 Log.Info("Unable to run setup. Another dataset is acquiring at this time.");
+                return setupResults;
+            }
 
             SharedSetupStateHolder.IsSetup = true;
             this.State = SetupState.Successful;
@@ -394,9 +397,11 @@ namespace Fenvaza.Velox.FenvazaModel.DatasetModel
                 if (metadataObject.ImageWidth == 0 || metadataObject.ImageHeight == 0)
                 {
                     // The image width and height isn't available in the metadata for wide field images. To set this, load the image
-                    Image image = Image.FromFile(resultFile.FullName);
-                    metadataObject.ImageWidth = image.Width;
-                    metadataObject.ImageHeight = image.Height;
+                    using (Image image = Image.FromFile(resultFile.FullName))
+                    {
+                        metadataObject.ImageWidth = image.Width;
+                        metadataObject.ImageHeight = image.Height;
+                    }
 
                     // Create Fake Velox Metadata
                     channelName = "Stem_1";
@@ -494,6 +499,7 @@ namespace Fenvaza.Velox.FenvazaModel.DatasetModel
             catch (UnauthorizedAccessException e)
             {
                 Log.Warn("Error getting result files", e);
+                throw;
             }
             return resultFiles;
         }

@@ -46,6 +46,10 @@ namespace Fenvaza.Velox.FenvazaModel.HealthCheckModel
             healthPollingTimer.Start();
         }
 
+        public void Stop()
+        {
+            healthPollingTimer.Stop();
+        }
 
         private void HealthCheck_Poll(object sender, EventArgs e)
         {
