@@ -69,6 +69,23 @@ namespace Fenvaza.Velox.FenvazaModel.DatasetModel
         }
 
         [Test]
+        public void AcquireAfterAFailedStartWaitsForItsResults()
+        {
+            var dataset = CreateSetUpDataset();
+            Environment.SetEnvironmentVariable("VELOX_OFFLINE", "1");
+            try
+            {
+                Assert.Throws<FenvazaException>(() => dataset.Acquire(new StagePosition(1, 2, 3)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("VELOX_OFFLINE", null);
+            }
+            ExternalControlHolder.Current.Connect();
+            Assert.IsNotEmpty(dataset.Acquire(new StagePosition(1, 2, 3)));
+        }
+
+        [Test]
         public void AcquireWithoutQuantificationModeFailsBeforeVeloxStarts()
         {
             var dataset = CreateSetUpDataset();

@@ -114,6 +114,7 @@ namespace Fenvaza.Velox.External
             {
                 acquisitionState = AcquisitionReporter.AcquisitionState.Aborting;
                 m_externalAccessControl.AbortAcquisition(m_acquisitionType);
+                acquisitionState = AcquisitionReporter.AcquisitionState.Standby;
             }
             catch (Exception ee)
             {
@@ -121,10 +122,6 @@ namespace Fenvaza.Velox.External
                 LoggerModel.Log.Info("Error aborting acquisition: " + ee.Message);
 
                 throw new FenvazaException("Error aborting acquisition.");
-            }
-            finally
-            {
-                acquisitionState = AcquisitionReporter.AcquisitionState.Standby;
             }
         }
 
@@ -209,23 +206,27 @@ namespace Fenvaza.Velox.External
 
         private string GetVeloxPath(string key)
         {
-            var uninstallKey = Registry.LocalMachine.OpenSubKey(key);
-            if (uninstallKey == null)
-                return "";
-            var subkeyNames = uninstallKey.GetSubKeyNames();
-            string displayName;
-            string veloxInstallPath = "";
-            foreach (var subkeyName in subkeyNames)
+            using (var uninstallKey = Registry.LocalMachine.OpenSubKey(key))
             {
-                var subkey = uninstallKey.OpenSubKey(subkeyName);
-                displayName = subkey?.GetValue("DisplayName")?.ToString();
-                if (displayName != null && displayName.StartsWith("Thermo Scientific Velox"))
-                {   // Found
-                    veloxInstallPath = subkey.GetValue("InstallLocation")?.ToString();
-                    break;
+                if (uninstallKey == null)
+                    return "";
+                var subkeyNames = uninstallKey.GetSubKeyNames();
+                string displayName;
+                string veloxInstallPath = "";
+                foreach (var subkeyName in subkeyNames)
+                {
+                    using (var subkey = uninstallKey.OpenSubKey(subkeyName))
+                    {
+                        displayName = subkey?.GetValue("DisplayName")?.ToString();
+                        if (displayName != null && displayName.StartsWith("Thermo Scientific Velox"))
+                        {   // Found
+                            veloxInstallPath = subkey.GetValue("InstallLocation")?.ToString();
+                            break;
+                        }
+                    }
                 }
+                return veloxInstallPath ?? "";
             }
-            return veloxInstallPath ?? "";
         }
 
         public uint[] GetResolution()
@@ -266,6 +267,7 @@ namespace Fenvaza.Velox.External
                         break; // no TypeAttr could be retrieved
 
                     var ta = (ComTypes.TYPEATTR)Marshal.PtrToStructure(pTypeAttr, typeof(ComTypes.TYPEATTR));
+                    pTypeInfo.ReleaseTypeAttr(pTypeAttr);
                     var names = new string[1];
                     for (int f = 1; f <= ta.cFuncs - 7; f++)
                     {

@@ -207,6 +207,7 @@ namespace Fenvaza.Velox.FenvazaModel.DatasetModel
 
                 resultsParsed = false;
                 acquisitionError = null;
+                acquisitionWaitHandle.Reset();
 
                 // Start Acquisition
                 bool started = ExternalControlHolder.Current.Start(currentAcquisitionDirectory, currentAcquisitionGuid.ToString(),
