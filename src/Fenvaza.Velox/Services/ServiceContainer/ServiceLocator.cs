@@ -52,23 +52,22 @@ namespace Fenvaza.Velox.Services.ServiceContainer
                 throw new KeyNotFoundException(string.Format("No service registered for type {0}", key));
             }
 
-            bool serviceCreated;
-            lock (this.services)
+            lock (this.registeredServices[key])
             {
-                serviceCreated = this.services.ContainsKey(key);
-            }
-
-            if (!serviceCreated)
-            {
-                object svc;
-                lock (this.registeredServices[key])
-                {
-                    svc = this.registeredServices[key]();
-                }
-
+                bool serviceCreated;
                 lock (this.services)
                 {
-                    this.services[key] = svc;
+                    serviceCreated = this.services.ContainsKey(key);
+                }
+
+                if (!serviceCreated)
+                {
+                    object svc = this.registeredServices[key]();
+
+                    lock (this.services)
+                    {
+                        this.services[key] = svc;
+                    }
                 }
             }
 
@@ -84,29 +83,39 @@ namespace Fenvaza.Velox.Services.ServiceContainer
         public void InitializeServices()
         {
             this.serviceInitializationMutex.WaitOne();
-
-            lock (this.registeredServices)
+            try
             {
-                foreach (KeyValuePair<Type, Func<object>> service in this.registeredServices)
+                lock (this.registeredServices)
                 {
-                    if (!this.services.ContainsKey(service.Key))
+                    foreach (KeyValuePair<Type, Func<object>> service in this.registeredServices)
                     {
-                        object svcInit;
                         lock (service.Value)
                         {
-                            svcInit = service.Value();
-                        }
+                            bool serviceCreated;
+                            lock (this.services)
+                            {
+                                serviceCreated = this.services.ContainsKey(service.Key);
+                            }
 
-                        lock (this.services)
-                        {
-                            this.services[service.Key] = svcInit;
+                            if (!serviceCreated)
+                            {
+                                object svcInit = service.Value();
+
+                                lock (this.services)
+                                {
+                                    this.services[service.Key] = svcInit;
+                                }
+                            }
                         }
                     }
                 }
-            }
 
-            this.OnServicesInitialized();
-            this.serviceInitializationMutex.ReleaseMutex();
+                this.OnServicesInitialized();
+            }
+            finally
+            {
+                this.serviceInitializationMutex.ReleaseMutex();
+            }
         }
 
         public event EventHandler ServicesInitialized;

@@ -28,10 +28,13 @@ namespace Fenvaza.Velox.Services.SettingsService
 
         public void SetValue<T>(string key, T value)
         {
-            Dictionary<string, JObject> config = Read();
+            lock (this)
+            {
+                Dictionary<string, JObject> config = Read();
 
-            config[key] = JObject.FromObject(value);
-            Write(config);
+                config[key] = JObject.FromObject(value);
+                Write(config);
+            }
         }
 
         private Dictionary<string, JObject> Read()
